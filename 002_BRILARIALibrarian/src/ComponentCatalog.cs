@@ -159,7 +159,7 @@ namespace BRILARIA.Librarian
                                         // Single throws when the tool has no entry in the user
                                         // configuration; the catch below logs that and leaves the
                                         // file in place.
-                                        UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status = ComponentStatus.None;
+                                        UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status = ComponentStatus.Current;
                                         SanitationList.Add(x);
                                         EventLogging.WriteLog("File queued for deletion: " + x.FileName);
                                     }
@@ -269,12 +269,12 @@ namespace BRILARIA.Librarian
                                                     InstallFile = x.InstallExe;
                                                 }
 
-                                                fileclass = FileClassification.Installer;
+                                                fileclass = FileClassification.Installation;
                                             }
 
                                             if (!string.IsNullOrEmpty(InstallFile))
                                             {
-                                                var ReturnFile = new DownloadFile("", "", false, 0, null, FileClassification.None, "")
+                                                var ReturnFile = new DownloadFile("", "", false, 0, null, FileClassification.Document, "")
                                                 {
 
                                                     RequiresLogin = (x.LoginRequired ?? 0) == -1
@@ -312,7 +312,7 @@ namespace BRILARIA.Librarian
                                                 // If this tool was selected to download (or is in the autoupdate group) (or is new) it won't have a direction, grab the install info immediately
                                                 if (UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status != ComponentStatus.Install && UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status != ComponentStatus.Upgrade && UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status != ComponentStatus.UpdateSelf && UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status != ComponentStatus.Uninstall)
                                                 {
-                                                    UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status = ComponentStatus.Update;
+                                                    UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status = ComponentStatus.Pending_Download;
                                                 }
 
                                                 // LibrarianOutdated and FrameworkOutdated start
@@ -360,7 +360,7 @@ namespace BRILARIA.Librarian
                                                 var InstallFile = UpgradeItem.InstallExe;
 
 
-                                                var upgradefile = new DownloadFile("", "", false, 0, null, FileClassification.None, "")
+                                                var upgradefile = new DownloadFile("", "", false, 0, null, FileClassification.Document, "")
                                                 {
 
                                                     RequiresLogin = (UpgradeItem.LoginRequired ?? 0) == -1
@@ -391,11 +391,11 @@ namespace BRILARIA.Librarian
                                                 // and its exe list with the replacement's name, so
                                                 // ReadyFiles clean-up matches it against the
                                                 // obsolete tool.
-                                                upgradefile.CompletedInfo = new CompletedFile(x.Pdsg, UpgradeItem.Name, upgradefile.OutPath, InstalledItem, MasterVersion, FileClassification.Installer, exes);
+                                                upgradefile.CompletedInfo = new CompletedFile(x.Pdsg, UpgradeItem.Name, upgradefile.OutPath, InstalledItem, MasterVersion, FileClassification.Installation, exes);
 
                                                 if (UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status != ComponentStatus.Install && UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status != ComponentStatus.Upgrade && UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status != ComponentStatus.UpdateSelf && UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status != ComponentStatus.Uninstall)
                                                 {
-                                                    UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status = ComponentStatus.Update;
+                                                    UserConfig.Serial.Tools.Single(y => y.ID == x.Pdsg).Status = ComponentStatus.Pending_Download;
                                                 }
 
                                                 if (ValidFileDownload(upgradefile) && !LibrarianOutdated && !FrameworkOutdated)

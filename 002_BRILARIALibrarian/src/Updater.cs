@@ -100,7 +100,7 @@ namespace BRILARIA.Librarian
         {
             EventLogging.WriteLog("Updater Loading As Service: " + AsService);
 
-            this.UpdateStatus(CatalogStatuses.NOT_FOUND, "");
+            this.UpdateStatus(CatalogStatuses.None, "");
 
             _asService = AsService;
             HVACLogin.Silent = AsService;
@@ -141,7 +141,7 @@ namespace BRILARIA.Librarian
             }
 
             _destroy = false;
-            UpdateStatus(CatalogStatuses.IDLE, "Ready");
+            UpdateStatus(CatalogStatuses.Idle, "Ready");
         }
 
         private void DiskStateRunner()
@@ -263,7 +263,7 @@ namespace BRILARIA.Librarian
 
                 if (!_internetIsAvailable)
                 {
-                    _currentStatus = new CatalogStatus(CatalogStatuses.IDLE, "Paused from lack of internet connectivity.");
+                    _currentStatus = new CatalogStatus(CatalogStatuses.Idle, "Paused from lack of internet connectivity.");
                     Thread.Sleep(new TimeSpan(0, 1, 0));
                     continue;
                 }
@@ -272,13 +272,13 @@ namespace BRILARIA.Librarian
                 if (_diskPause)
                 {
                     Thread.Sleep(new TimeSpan(0, 1, 0));
-                    _currentStatus = new CatalogStatus(CatalogStatuses.IDLE, "Paused from user activity.");
+                    _currentStatus = new CatalogStatus(CatalogStatuses.Idle, "Paused from user activity.");
                     continue;
                 }
                 if (Pause)
                 {
                     Thread.Sleep(new TimeSpan(0, 5, 0));
-                    _currentStatus = new CatalogStatus(CatalogStatuses.IDLE, "Paused from user configuration.");
+                    _currentStatus = new CatalogStatus(CatalogStatuses.Idle, "Paused from user configuration.");
                     continue;
                 }
                 if (_localProcessing.Count == 0)
@@ -286,11 +286,11 @@ namespace BRILARIA.Librarian
                     if (_readyFiles.Any() &&
                         _currentFile == null)
                     {
-                        UpdateStatus(CatalogStatuses.UPGRADE, "Updates Available");
+                        UpdateStatus(CatalogStatuses.FilesReady, "Updates Available");
                     }
                     else
                     {
-                        _currentStatus = new CatalogStatus(CatalogStatuses.IDLE, "Idle.");
+                        _currentStatus = new CatalogStatus(CatalogStatuses.Idle, "Idle.");
                     }
                     Thread.Sleep(new TimeSpan(0, 1, 0));
                     continue;
@@ -299,37 +299,37 @@ namespace BRILARIA.Librarian
                 {
                     // Login is attempted only from a failed or unknown state, and only when the
                     // head of the queue needs it; a logged-in state goes straight to dequeue.
-                    if ((HVACLogin.UserStatus == HVACLoginStatus.INVALID_USER_PASS) || (HVACLogin.UserStatus == HVACLoginStatus.UNKNOWN) || (HVACLogin.UserStatus == HVACLoginStatus.LOCKED) || (HVACLogin.UserStatus == HVACLoginStatus.LOCKED_POSSIBLE_CHANGE) || (HVACLogin.UserStatus == HVACLoginStatus.PROXY_ERROR) || (HVACLogin.UserStatus == HVACLoginStatus.TIMED_OUT))
+                    if ((HVACLogin.UserStatus == HVACLoginStatus.NeedsLogin) || (HVACLogin.UserStatus == HVACLoginStatus.NotLoggedIn) || (HVACLogin.UserStatus == HVACLoginStatus.AccountLocked) || (HVACLogin.UserStatus == HVACLoginStatus.ExpiredPassword) || (HVACLogin.UserStatus == HVACLoginStatus.ProxyError) || (HVACLogin.UserStatus == HVACLoginStatus.Timeout))
                     {
                         if (_localProcessing.Any() && _localProcessing.First().RequiresLogin)
                         {
                             switch (HVACLogin.LogOn())
                             {
-                                case HVACLoginStatus.INVALID_USER_PASS:
-                                    this.UpdateStatus(CatalogStatuses.ERROR, "HVAC Partners login failed. Please update HVAC Login information using button below.");
+                                case HVACLoginStatus.NeedsLogin:
+                                    this.UpdateStatus(CatalogStatuses.RequiresLogin, "HVAC Partners login failed. Please update HVAC Login information using button below.");
                                     // The ten minute wait limits repeated logins with bad
                                     // credentials.
                                     Thread.Sleep(new TimeSpan(0, 10, 0)); //wait 10 min between attempts on login valid login fails.
                                     break;
-                                case HVACLoginStatus.LOCKED:
-                                case HVACLoginStatus.LOCKED_POSSIBLE_CHANGE: //check if password was changed if we know it's locked.
-                                    this.UpdateStatus(CatalogStatuses.ERROR, "HVAC Partners login failed. Please navigate to dealerportal.example to update your credentials, then update HVAC Login information using button below.");
+                                case HVACLoginStatus.AccountLocked:
+                                case HVACLoginStatus.ExpiredPassword: //check if password was changed if we know it's locked.
+                                    this.UpdateStatus(CatalogStatuses.RequiresLogin, "HVAC Partners login failed. Please navigate to dealerportal.example to update your credentials, then update HVAC Login information using button below.");
                                     Thread.Sleep(new TimeSpan(0, 10, 0)); //wait 10 min between attempts on login valid login fails.
                                     break;
-                                case HVACLoginStatus.PROXY_ERROR:
+                                case HVACLoginStatus.ProxyError:
                                     EventLogging.WriteLog("HVAC Login Status: " + HVACLogin.UserStatus.ToString().Replace('_', ' ') + ". Trying again.");
                                     Thread.Sleep(new TimeSpan(0, 1, 0));
                                     break;
-                                case HVACLoginStatus.TIMED_OUT:
+                                case HVACLoginStatus.Timeout:
                                     EventLogging.WriteLog("HVAC Login Status: " + HVACLogin.UserStatus.ToString().Replace('_', ' ') + ". Trying again.");
                                     Thread.Sleep(new TimeSpan(0, 15, 0));
                                     break;
-                                case HVACLoginStatus.LOGGED_IN:
-                                    UpdateStatus(CatalogStatuses.IDLE, "HVAC Partners login successful.");
+                                case HVACLoginStatus.LoggedIn:
+                                    UpdateStatus(CatalogStatuses.Idle, "HVAC Partners login successful.");
                                     break;
                             }
                             //Even if the update has been failed, try to update some files that we can first.
-                            if (_currentStatus.Enumeration == CatalogStatuses.ERROR)
+                            if (_currentStatus.Enumeration == CatalogStatuses.RequiresLogin)
                             {
                                 // While login is failing, files that need no login still download
                                 // so the queue makes progress.
@@ -376,36 +376,36 @@ namespace BRILARIA.Librarian
                     HVACLoginStatus LoginCheck = HVACLogin.LogOn();
                     switch (LoginCheck)
                     {
-                        case HVACLoginStatus.LOGGED_IN:
+                        case HVACLoginStatus.LoggedIn:
                             break;
-                        case HVACLoginStatus.TIMED_OUT:
+                        case HVACLoginStatus.Timeout:
                             break;
-                        case HVACLoginStatus.PROXY_ERROR:
+                        case HVACLoginStatus.ProxyError:
                             break;
                         // Any status other than logged in, timed out or proxy error is treated as
                         // locked and marks the component as an error.
                         default:
-                            UpdateStatus(CatalogStatuses.ERROR, "HVAC Partners Login Locked");
+                            UpdateStatus(CatalogStatuses.RequiresLogin, "HVAC Partners Login Locked");
                             HideStatusForm();
-                            _currentStatus.Enumeration = CatalogStatuses.ERROR;
-                            UpdateComponentStatus(CurrentFile, ComponentStatus.ERROR);
+                            _currentStatus.Enumeration = CatalogStatuses.RequiresLogin;
+                            UpdateComponentStatus(CurrentFile, ComponentStatus.Requires_Login);
                             // Only the service requeues; in interactive use the request is dropped
                             // and the user must retry.
                             if (_asService)
                                 _localProcessing.Enqueue(CurrentFile);
                             return;
                     }
-                    if (LoginCheck == HVACLoginStatus.TIMED_OUT)
+                    if (LoginCheck == HVACLoginStatus.Timeout)
                     {
-                        UpdateStatus(CatalogStatuses.IDLE, "Login has timed out.");
+                        UpdateStatus(CatalogStatuses.Idle, "Login has timed out.");
                         EventLogging.WriteLog("Login has timed out.");
                         if (_asService)
                             _localProcessing.Enqueue(CurrentFile);
                         return;
                     }
-                    if(LoginCheck == HVACLoginStatus.PROXY_ERROR)
+                    if(LoginCheck == HVACLoginStatus.ProxyError)
                     {
-                        UpdateStatus(CatalogStatuses.IDLE, "Login has run into a proxy error.");
+                        UpdateStatus(CatalogStatuses.Idle, "Login has run into a proxy error.");
                         if (_asService)
                             _localProcessing.Enqueue(CurrentFile);
                         return;
@@ -447,8 +447,8 @@ namespace BRILARIA.Librarian
 
                 bool paused = false;
 
-                UpdateStatus(CatalogStatuses.UPDATING, "Download File(s)... " + CurrentFile.Source);
-                this.UpdateComponentStatus(CurrentFile, ComponentStatus.UPDATING);
+                UpdateStatus(CatalogStatuses.DownloadingFiles, "Download File(s)... " + CurrentFile.Source);
+                this.UpdateComponentStatus(CurrentFile, ComponentStatus.Downloading);
                 EventLogging.WriteLog("Download File... " + CurrentFile.Source);
                 while ((count = this._incommingStream.Read(buffer, 0, buffer.Length)) > 0)
                 {
@@ -464,7 +464,7 @@ namespace BRILARIA.Librarian
                     {
                         if (_asService)
                         {
-                            UpdateComponentStatus(CurrentFile, ComponentStatus.PAUSED, size, totalSize);
+                            UpdateComponentStatus(CurrentFile, ComponentStatus.Pending_Download, size, totalSize);
                             // Only the bytes from this session are counted in size, so StartPoint
                             // becomes the session total, not the file length.
                             CurrentFile.StartPoint = size;
@@ -472,7 +472,7 @@ namespace BRILARIA.Librarian
                             break;
                         }
                     }
-                    UpdateComponentStatus(CurrentFile, ComponentStatus.UPDATING, size, totalSize);
+                    UpdateComponentStatus(CurrentFile, ComponentStatus.Downloading, size, totalSize);
                 }
                 this._localStream.Close();
                 this._currentResponse.Close();
@@ -491,7 +491,7 @@ namespace BRILARIA.Librarian
                             {
                                 _readyFiles.Add(CurrentFile.CompletedInfo);
                                 EventLogging.WriteLog("File download complete: " + Path.GetFileName(CurrentFile.OutPath));
-                                this.UpdateComponentStatus(CurrentFile, ComponentStatus.COMPLETE);
+                                this.UpdateComponentStatus(CurrentFile, ComponentStatus.Pending_Installation);
                             }
                             else if (UserConfig.Serial.ToolsNotInstalled.Any(x => x.ID == CurrentFile.CompletedInfo.Pdsg))
                             {
@@ -514,7 +514,7 @@ namespace BRILARIA.Librarian
                             // so a bad partial is not resumed.
                             File.Delete(CurrentFile.OutPath);
                             this.CurrentFile.StartPoint = 0;
-                            this.UpdateComponentStatus(this.CurrentFile, ComponentStatus.PAUSED);
+                            this.UpdateComponentStatus(this.CurrentFile, ComponentStatus.Pending_Download);
                             this.FileQueue.Enqueue(this.CurrentFile);
                         }
                     }
@@ -522,11 +522,11 @@ namespace BRILARIA.Librarian
                 else
                 {
                     EventLogging.WriteLog("File paused: " + Path.GetFileName(CurrentFile.OutPath));
-                    this.UpdateComponentStatus(CurrentFile, ComponentStatus.PAUSED);
+                    this.UpdateComponentStatus(CurrentFile, ComponentStatus.Pending_Download);
                     if (_asService)
                         this.FileQueue.Enqueue(this.CurrentFile);
                 }
-                this.UpdateStatus(CatalogStatuses.IDLE, "Idle");
+                this.UpdateStatus(CatalogStatuses.Idle, "Idle");
             }
             catch (System.Net.WebException WebExp)
             {
@@ -541,12 +541,12 @@ namespace BRILARIA.Librarian
                     this._currentResponse = null;
                     EventLogging.WriteLog("File is already downloaded. " + CurrentFile.OutPath);
                     //File is downloaded, but is still in list (for somereason PDSG is 100% but still in queue)
-                    UpdateComponentStatus(CurrentFile, ComponentStatus.COMPLETE);
+                    UpdateComponentStatus(CurrentFile, ComponentStatus.Pending_Installation);
 
                     //This is for the download monitor to update download statuses without making a new file request.
                     if (this._readyFiles != null && !_readyFiles.Contains(CurrentFile.CompletedInfo) && CurrentFile.CompletedInfo != null)
                         this._readyFiles.Add(CurrentFile.CompletedInfo);
-                    UpdateStatus(CatalogStatuses.IDLE, "Idle");
+                    UpdateStatus(CatalogStatuses.Idle, "Idle");
                 }
                 else if (WebExp.Message.Contains("(403)"))
                 {
@@ -582,7 +582,7 @@ namespace BRILARIA.Librarian
                         this._currentResponse.Close();
                         this._currentResponse = null;
                     }
-                    UpdateComponentStatus(CurrentFile, ComponentStatus.NOT_FOUND);
+                    UpdateComponentStatus(CurrentFile, ComponentStatus.Update_Not_Found);
 
                     FileInfo TheFile = new FileInfo(CurrentFile.OutPath);
                     if (TheFile.Exists && TheFile.Length == 0)
@@ -701,13 +701,13 @@ namespace BRILARIA.Librarian
         {
             try
             {
-                if (CurrentFile.CompletedInfo.FileClass == FileClassification.TOOL ||
-                    CurrentFile.CompletedInfo.FileClass == FileClassification.DOCUMENTATION)
+                if (CurrentFile.CompletedInfo.FileClass == FileClassification.Installation ||
+                    CurrentFile.CompletedInfo.FileClass == FileClassification.Document)
                 {
                     if (!string.IsNullOrEmpty(CurrentFile.CompletedInfo.Pdsg))
                     {
                         //Update Service Status
-                        if (ComponentStatus == ComponentStatus.UPDATING)
+                        if (ComponentStatus == ComponentStatus.Downloading)
                         {
                             UserConfig.Serial.LibrarianStatus = "Downloading: " + Path.GetFileName(CurrentFile.OutPath);
                             if (CurrentPostion > 0)
@@ -773,13 +773,13 @@ namespace BRILARIA.Librarian
             _currentStatus.Status = SuggestedStatusText;
             if (_currentFile != null)
             {
-                if (_currentFile.CompletedInfo.FileClass == FileClassification.TOOL ||
-                    _currentFile.CompletedInfo.FileClass == FileClassification.DOCUMENTATION)
+                if (_currentFile.CompletedInfo.FileClass == FileClassification.Installation ||
+                    _currentFile.CompletedInfo.FileClass == FileClassification.Document)
                 {
                     switch (StatusEnum)
                     {
-                        case CatalogStatuses.ERROR:
-                            UpdateComponentStatus(this.CurrentFile, ComponentStatus.ERROR);
+                        case CatalogStatuses.RequiresLogin:
+                            UpdateComponentStatus(this.CurrentFile, ComponentStatus.Requires_Login);
                             break;
                     }
                 }

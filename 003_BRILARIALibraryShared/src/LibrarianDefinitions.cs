@@ -62,6 +62,11 @@ namespace BRILARIA.Library.Shared
         Installing = 5,
         Not_Installed = 6,
         Update_Not_Found = 7,
+        // The direction a user chose for a tool.
+        Install = 8,
+        Upgrade = 9,
+        UpdateSelf = 10,
+        Uninstall = 11,
     }
 
     [Flags]

@@ -107,7 +107,7 @@ namespace LibrarianService
             if (UserConfig.Serial.HasHVACLogin)
                 return HVACLogin.UpdateHVACLogin(NewUserInfo);
             else
-                return HVACLoginStatus.NoLogin;
+                return HVACLoginStatus.NotLoggedIn;
         }
 
         public override void GetNewTool(string ToolName)
