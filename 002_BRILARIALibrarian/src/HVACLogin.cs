@@ -107,12 +107,14 @@ namespace BRILARIA.Librarian
             catch (WebException ex)
             {
                 EventLogging.WriteLog(ex);
-                var response = ex.Response as HttpWebResponse;
-                if (response == null)
-                    return HVACLoginStatus.Timeout;
-                if (response.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
-                    return HVACLoginStatus.ProxyError;
-                return HVACLoginStatus.NeedsLogin;
+                using (var response = ex.Response as HttpWebResponse)
+                {
+                    if (response == null)
+                        return HVACLoginStatus.Timeout;
+                    if (response.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
+                        return HVACLoginStatus.ProxyError;
+                    return HVACLoginStatus.NeedsLogin;
+                }
             }
             catch (Exception ex)
             {

@@ -76,6 +76,8 @@ namespace BRILARIA.Library.Shared {
                 // close object
                 outputFile.Close();
                 outputFile.Dispose();
+                // the response holds one of the few connections allowed to the host until closed
+                response.Close();
                 // The destination is only replaced after the download validates as T. An invalid
                 // download is left in the .TEMP file, and the old file is kept.
                 if (FileValidation.ValidateXML<T>(tempFilePath)) {

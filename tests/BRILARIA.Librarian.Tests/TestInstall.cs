@@ -52,7 +52,6 @@ namespace BRILARIA.Librarian.Tests
             Directory.CreateDirectory(configuration);
             File.WriteAllText(Path.Combine(configuration, "LibrarianConfigurations.xml"), PortalSettings());
             EventLogging.SetDefaultLog("Tests");
-            HVACLogin.Silent = true;
         }
 
         /// <summary>

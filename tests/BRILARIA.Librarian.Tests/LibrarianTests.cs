@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BRILARIA.Library.Shared;
+using BRILARIA.Librarian.XMLSerials;
+using Xunit;
+
+namespace BRILARIA.Librarian.Tests
+{
+    [Collection("Install")]
+    public class LibrarianTests
+    {
+        private static string Portal(string path)
+        {
+            return "http://127.0.0.1:" + TestInstall.Port + "/" + path;
+        }
+
+        private static HVACLoginStatus LogOn(string password)
+        {
+            // an interactive Updater, as LibraryAgent's, makes failed log-ons show a message box
+            HVACLogin.Silent = true;
+            return HVACLogin.UpdateHVACLogin(new WebUser { UserName = TestInstall.User, Password = password });
+        }
+
+        private static DownloadFile Installer(string path, string pdsg, bool requiresLogin)
+        {
+            var outPath = Path.Combine(TestInstall.Root, "downloads", Path.GetFileName(path));
+            if (File.Exists(outPath)) File.Delete(outPath);
+            return new DownloadFile(Portal(path), outPath, requiresLogin, 0,
+                new CompletedFile(pdsg, pdsg, outPath, "1.0", "2.0", FileClassification.Installation, null), FileClassification.Installation, "");
+        }
+
+        [Fact]
+        public void ComponentCheckQueuesTheInstallerOfAnOutdatedToolAndThePatchOfOneWithAPatch()
+        {
+            TestInstall.WriteTools("RTU01", "1.0", "AHU02", "3.0");
+            ComponentManifest.Reload();
+            using (var catalog = new ComponentCatalog())
+            {
+                catalog.Reload();
+                var updater = (Updater)typeof(ComponentCatalog).GetField("_updater", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(catalog);
+                var queued = updater.FileQueue.ToList();
+
+                var installer = queued.Single(x => x.CompletedInfo.Pdsg == "RTU01");
+                Assert.Equal(Portal("software/RTUBuilderSetup.exe"), installer.Source);
+                Assert.Equal(FileClassification.Installation, installer.CompletedInfo.FileClass);
+                var patch = queued.Single(x => x.CompletedInfo.Pdsg == "AHU02");
+                Assert.Equal(Portal("software/AHUBuilderPatch.exe"), patch.Source);
+                Assert.Equal(FileClassification.Patch, patch.CompletedInfo.FileClass);
+                Assert.Equal(ComponentStatus.Pending_Download, UserConfig.Serial.Tools.Single(x => x.ID == "RTU01").Status);
+            }
+        }
+
+        [Fact]
+        public void DownloadCompletesValidatesAndIsListedReady()
+        {
+            LogOn("wrong");
+            var updater = new Updater(true);
+            try
+            {
+                var file = Installer("software/RTUBuilderSetup.exe", "RTU01", false);
+                updater.Download(file);
+                Assert.Contains(file.CompletedInfo, updater.ReadyFiles);
+                Assert.Equal(File.ReadAllText(Path.Combine(TestInstall.Site, "software", "RTUBuilderSetup.exe")), File.ReadAllText(file.OutPath));
+
+                // a log-on-only file without a working log-on is kept queued and the status asks for a login
+                var secure = Installer("secure/SecureToolSetup.exe", "SEC03", true);
+                updater.Download(secure);
+                Assert.Equal(CatalogStatuses.RequiresLogin, updater.CurrentStatus.Enumeration);
+                Assert.False(File.Exists(secure.OutPath));
+                Assert.Contains(secure, updater.FileQueue);
+                Assert.DoesNotContain(secure.CompletedInfo, updater.ReadyFiles);
+            }
+            finally
+            {
+                updater.Dispose();
+            }
+        }
+
+        [Fact]
+        public void DownloadResumesFromThePartOnDiskAndFetchesLogOnFilesWithTheSession()
+        {
+            Assert.Equal(HVACLoginStatus.LoggedIn, LogOn(TestInstall.Password));
+            var updater = new Updater(true);
+            try
+            {
+                var file = Installer("secure/SecureToolSetup.exe", "SEC03", true);
+                var whole = File.ReadAllText(Path.Combine(TestInstall.Site, "secure", "SecureToolSetup.exe"));
+                Directory.CreateDirectory(Path.GetDirectoryName(file.OutPath));
+                File.WriteAllText(file.OutPath, whole.Substring(0, 10));
+                updater.Download(file);
+                Assert.Equal(whole, File.ReadAllText(file.OutPath));
+                Assert.Contains(file.CompletedInfo, updater.ReadyFiles);
+            }
+            finally
+            {
+                updater.Dispose();
+            }
+        }
+
+        [Fact]
+        public void HVACLoginAcceptsTheRightPasswordOnly()
+        {
+            Assert.Equal(HVACLoginStatus.LoggedIn, LogOn(TestInstall.Password));
+            Assert.Single(HVACLogin.Cookies.GetCookies(new Uri(Portal(""))));
+            Assert.Equal(HVACLoginStatus.NeedsLogin, LogOn("wrong"));
+            Assert.Equal(HVACLoginStatus.NeedsLogin, HVACLogin.UserStatus);
+            Assert.Empty(HVACLogin.Cookies.GetCookies(new Uri(Portal(""))));
+        }
+
+        [Fact]
+        public void LibraryAgentListsAndFetchesABuildersFiles()
+        {
+            var local = Path.Combine(Paths.LibraryPath, "RTUBuilder", "RT100_ProductData.pdf");
+            if (File.Exists(local)) File.Delete(local);
+            using (var agent = new LibraryAgent("RTUBuilder"))
+            {
+                var available = agent.GetAvailableFiles("<LibrarianFileRequests><LibrarianFileRequest><Model>rt100</Model><Voltage>460</Voltage></LibrarianFileRequest></LibrarianFileRequests>");
+                Assert.Equal(new[] { "RT100_ProductData.pdf", "RT100_Wiring.dwg" }, available.Cast<FileList>().Select(x => x.FileName).OrderBy(x => x));
+
+                var files = agent.GetFile("<LibrarianFileRequests><LibrarianFileRequest><Source>RT100_ProductData.pdf</Source><Model>RT100</Model></LibrarianFileRequest></LibrarianFileRequests>");
+                Assert.Equal(new[] { local }, files);
+                Assert.Equal(File.ReadAllText(Path.Combine(TestInstall.Site, "files", "07", "RT100_ProductData.pdf")), File.ReadAllText(local));
+
+                // a file type stands in for the source
+                var drawings = agent.GetFile("<LibrarianFileRequests><LibrarianFileRequest><Model>RT100</Model><FileType>dwg</FileType></LibrarianFileRequest></LibrarianFileRequests>");
+                Assert.Equal(new[] { Path.Combine(Paths.LibraryPath, "RTUBuilder", "RT100_Wiring.dwg") }, drawings);
+
+                var refused = Assert.Throws<Exception>(() => agent.GetFile(agent.GetBlankXML()));
+                Assert.Equal("Request is invalid. Please check the provided parameters.", refused.Message);
+            }
+        }
+
+        [Fact]
+        public void VersionsCompareByNumberThenSegmentThenCharacter()
+        {
+            Assert.True(Calculations.Outdated("1.5", "2.0"));
+            Assert.False(Calculations.Outdated("2.0", "2.0"));
+            Assert.False(Calculations.Outdated("2.1", "2.0"));
+            Assert.True(Calculations.Outdated("0.0", "0.0"));
+            Assert.True(Calculations.Outdated(null, "1.0"));
+            Assert.True(Calculations.Outdated("1.2.3", "1.2.10"));
+            Assert.False(Calculations.Outdated("1.2.10", "1.2.9"));
+            Assert.True(Calculations.Outdated("1.2A", "1.2B"));
+            Assert.False(Calculations.Outdated("1.2B", "1.2A"));
+        }
+
+        [Fact]
+        public void URLParserHashesTheFileNameIntoTheSourceAndCleansSlashes()
+        {
+            var document = URLParser.Parse(new DownloadFile("http://host//files//%TwoDigitHashCode%/RT100_ProductData.pdf", "out//a.pdf", false, 0, null, FileClassification.Document, "RT100_ProductData.pdf"));
+            Assert.Equal("http://host/files/07/RT100_ProductData.pdf", document.Source);
+            Assert.Equal("out/a.pdf", document.OutPath);
+
+            var program = URLParser.Parse(new DownloadFile("http://host/%TwoDigitHashCode%/Tool.exe", "Tool.exe", false, 0, null, FileClassification.Document, "Tool.exe"));
+            Assert.Equal("http://host/06/Tool.aspx", program.Source);
+
+            var unnamed = URLParser.Parse(new DownloadFile("http://host/%TwoDigitHashCode%/Tool.exe", "Tool.exe", false, 0, null, FileClassification.Document, ""));
+            Assert.Equal("http://host/%TwoDigitHashCode%/Tool.exe", unnamed.Source);
+        }
+
+        [Fact]
+        public void LibraryFileChecksTreatAnEmptyArgumentAsAnyValue()
+        {
+            Assert.True(LibraryFiles.FileCheck("a.pdf", null));
+            Assert.True(LibraryFiles.FileCheck("a.pdf", "a.pdf"));
+            Assert.False(LibraryFiles.FileCheck("a.pdf", "b.pdf"));
+            Assert.False(LibraryFiles.FileCheck(null, "a.pdf"));
+
+            Assert.True(LibraryFiles.SingleCheck("RT100", "rt100"));
+            Assert.False(LibraryFiles.SingleCheck(null, "RT100"));
+
+            var voltages = new[] { new Valued { Value = "460" } };
+            Assert.True(LibraryFiles.ArrayCheck(null, " "));
+            Assert.True(LibraryFiles.ArrayCheck(voltages, "460"));
+            Assert.False(LibraryFiles.ArrayCheck(voltages, "230"));
+            Assert.False(LibraryFiles.ArrayCheck(null, "460"));
+            Assert.False(LibraryFiles.ArrayCheck(new Valued[0], "460"));
+        }
+
+        [Fact]
+        public void QueueHandsOutTheFirstFileOfTheAskedLoginKind()
+        {
+            var queue = new QueueList();
+            var login = new DownloadFile("a", "a", true, 0, null, FileClassification.Installation, "");
+            var plain = new DownloadFile("b", "b", false, 0, null, FileClassification.Installation, "");
+            var later = new DownloadFile("c", "c", false, 0, null, FileClassification.Installation, "");
+            queue.Enqueue(login);
+            queue.Enqueue(plain);
+            queue.Enqueue(later);
+
+            Assert.Same(plain, queue.Dequeue(false));
+            Assert.Same(login, queue.Dequeue(true));
+            Assert.Null(queue.Dequeue(true));
+            Assert.Same(later, queue.Dequeue());
+        }
+    }
+}
