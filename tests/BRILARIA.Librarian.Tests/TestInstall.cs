@@ -81,6 +81,28 @@ namespace BRILARIA.Librarian.Tests
             }
         }
 
+        /// <summary>
+        /// Starts the service once, as the service manager would, with an outdated tool installed,
+        /// and waits until it has created its catalogs and opened its host.
+        /// </summary>
+        public static void StartService()
+        {
+            lock (typeof(TestInstall))
+            {
+                if (LibrarianService.LibrarianServicer.ComponentCatalog == null)
+                {
+                    // an outdated tool to queue, and a document manifest to fetch
+                    WriteTools("RTU01", "1.0");
+                    File.Delete(Path.Combine(Paths.ManifestDirectory, "manifest_rtubuilder.xml"));
+                    new LibrarianService.LibrarianServicer().Start();
+                }
+                for (int i = 0; i < 600 && !Log().Contains("Service Host active. Awaiting connection."); i++)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
         public static string Log()
         {
             using (var stream = new FileStream(EventLogging.LogFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
