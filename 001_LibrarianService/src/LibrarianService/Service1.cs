@@ -891,6 +891,11 @@ namespace LibrarianService
             {
                 ServerComm.Dispose();
             };
+            // the downloader's threads end at their next turn, so the process can exit
+            if (_componentCatalog != null)
+            {
+                _componentCatalog.Dispose();
+            };
             EventLogging.WriteLog("Service has stopped");
             EventLogging.Destroy();
         }
