@@ -38,6 +38,9 @@ namespace BRILARIA.Librarian.Tests
             ComponentManifest.Reload();
             using (var catalog = new ComponentCatalog())
             {
+                // let the downloader's thread take its first turn, find nothing queued and sleep
+                for (int i = 0; i < 50 && catalog.GetStatus().Status == "Ready"; i++)
+                    System.Threading.Thread.Sleep(100);
                 catalog.Reload();
                 var updater = (Updater)typeof(ComponentCatalog).GetField("_updater", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(catalog);
                 var queued = updater.FileQueue.ToList();

@@ -22,6 +22,7 @@ namespace BRILARIA.Librarian.Tests
         public static int Port { get; private set; }
         public static string Site { get; private set; }
         private static Portal _portal;
+        private static bool _serviceStarted;
 
         public TestInstall()
         {
@@ -71,8 +72,16 @@ namespace BRILARIA.Librarian.Tests
         {
             var tools = string.Concat(Enumerable.Range(0, pdsgAndVersion.Length / 2).Select(i =>
                 "<Tool><Pdsg>" + pdsgAndVersion[2 * i] + "</Pdsg><Version>" + pdsgAndVersion[2 * i + 1] + "</Version><Installed>True</Installed></Tool>"));
-            File.WriteAllText(Path.Combine(Paths.XBFPath, "tools.xml"), "<XBF110><Tools>" + tools + "</Tools></XBF110>");
-            // the watcher reloads InstalledTools; wait until it has
+            // the watcher reloads InstalledTools and gives installed tools their user entries; wait
+            // until it has, even when the file's content did not change
+            using (var changed = new ManualResetEventSlim())
+            {
+                EventHandler handler = (s, e) => changed.Set();
+                InstalledTools.UpdateEvent += handler;
+                File.WriteAllText(Path.Combine(Paths.XBFPath, "tools.xml"), "<XBF110><Tools>" + tools + "</Tools></XBF110>");
+                changed.Wait(5000);
+                InstalledTools.UpdateEvent -= handler;
+            }
             var expected = string.Join(";", Enumerable.Range(0, pdsgAndVersion.Length / 2).Select(i => pdsgAndVersion[2 * i] + "=" + pdsgAndVersion[2 * i + 1]));
             for (int i = 0; i < 50 && (InstalledTools.Serial == null ||
                 string.Join(";", InstalledTools.Serial.Tools.Select(x => x.Pdsg + "=" + x.Version)) != expected); i++)
@@ -89,17 +98,19 @@ namespace BRILARIA.Librarian.Tests
         {
             lock (typeof(TestInstall))
             {
-                if (LibrarianService.LibrarianServicer.ComponentCatalog == null)
+                if (_serviceStarted)
                 {
-                    // an outdated tool to queue, and a document manifest to fetch
-                    WriteTools("RTU01", "1.0");
-                    File.Delete(Path.Combine(Paths.ManifestDirectory, "manifest_rtubuilder.xml"));
-                    new LibrarianService.LibrarianServicer().Start();
+                    return;
                 }
+                // an outdated tool to queue, and a document manifest to fetch
+                WriteTools("RTU01", "1.0");
+                File.Delete(Path.Combine(Paths.ManifestDirectory, "manifest_rtubuilder.xml"));
+                new LibrarianService.LibrarianServicer().Start();
                 for (int i = 0; i < 600 && !Log().Contains("Service Host active. Awaiting connection."); i++)
                 {
                     Thread.Sleep(100);
                 }
+                _serviceStarted = true;
             }
         }
 
