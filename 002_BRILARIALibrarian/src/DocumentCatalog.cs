@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using BRILARIA.Library.Shared;
@@ -41,8 +42,9 @@ namespace BRILARIA.Library.General
 
         /// <summary>
         /// Local paths of the files that match the requests. A request may name a file type, such
-        /// as "pdf", instead of a source. A missing file is fetched from the manifest's file store
-        /// first; one that still cannot be had is left out.
+        /// as "pdf", instead of a source. A missing file, or one last written before its date in the
+        /// manifest, is fetched from the manifest's file store first; one that still cannot be had
+        /// is left out. A request that names a destination gets a copy there, and that path.
         /// </summary>
         public List<string> GetFile(LibrarianFileRequests Requests)
         {
@@ -58,7 +60,17 @@ namespace BRILARIA.Library.General
                     {
                         Fetch(match, local);
                     }
-                    if (File.Exists(local))
+                    else if (File.GetLastWriteTime(local) < ManifestDate(match.Source))
+                    {
+                        Refetch(match, local);
+                    }
+                    if (File.Exists(local) && !string.IsNullOrEmpty(request.Destination))
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(request.Destination)));
+                        File.Copy(local, request.Destination, true);
+                        files.Add(request.Destination);
+                    }
+                    else if (File.Exists(local))
                     {
                         files.Add(local);
                     }
@@ -71,9 +83,42 @@ namespace BRILARIA.Library.General
             return files;
         }
 
+        /// <summary>
+        /// The date the manifest gives the file; a file without a readable one is never outdated.
+        /// </summary>
+        private DateTime ManifestDate(string FileName)
+        {
+            DateTime date;
+            var info = _files.LibraryFileInfo.FirstOrDefault(x => x.FileName == FileName);
+            return info != null && DateTime.TryParse(info.Date, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) ? date : DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// Fetches a newer copy beside the local one, since a download resumes onto an existing
+        /// file, and puts it in place only once it is whole; while the fetch fails, the old copy
+        /// stays.
+        /// </summary>
+        private void Refetch(LibrarianFileRequest Request, string LocalPath)
+        {
+            var fresh = LocalPath + ".new";
+            File.Delete(fresh);
+            Fetch(Request, fresh);
+            if (FileValidation.Validate(fresh))
+            {
+                File.Delete(LocalPath);
+                File.Move(fresh, LocalPath);
+            }
+            else
+            {
+                File.Delete(fresh);
+            }
+        }
+
         private void Fetch(LibrarianFileRequest Request, string LocalPath)
         {
-            var download = new DownloadFile(_files.filestore + "/" + Request.Source, LocalPath, Request.RequiresLogin, 0, null, FileClassification.Document, Request.Source);
+            // a document belongs to no tool, so its download leaves the tools' statuses alone
+            var download = new DownloadFile(_files.filestore + "/" + Request.Source, LocalPath, Request.RequiresLogin, 0,
+                new CompletedFile(null, Request.Source, LocalPath, null, null, FileClassification.Document, null), FileClassification.Document, Request.Source);
             if (_updater == null)
             {
                 _updater = new Updater(false);

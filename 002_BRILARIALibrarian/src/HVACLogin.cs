@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using BRILARIA.Library.Shared;
@@ -10,7 +11,8 @@ namespace BRILARIA.Librarian
 {
     /// <summary>
     /// The HVAC Partners log-on. The session's cookies go with downloads that need a login. The
-    /// log-on address is the HVACLogin setting.
+    /// log-on address is the HVACLogin setting. The user name and password are saved, protected,
+    /// in the configuration folder.
     /// </summary>
     public static class HVACLogin
     {
@@ -44,6 +46,7 @@ namespace BRILARIA.Librarian
             {
                 _userName = NewUserInfo.UserName;
                 _password = NewUserInfo.Password;
+                Save();
                 LogOff();
                 return LogOn();
             }
@@ -53,6 +56,10 @@ namespace BRILARIA.Librarian
         {
             lock (_loginLock)
             {
+                if ((string.IsNullOrEmpty(_userName) || string.IsNullOrEmpty(_password)) && UserConfig.Serial.HasHVACLogin)
+                {
+                    Load();
+                }
                 if (string.IsNullOrEmpty(_userName) || string.IsNullOrEmpty(_password))
                 {
                     _userStatus = HVACLoginStatus.NeedsLogin;
@@ -68,6 +75,45 @@ namespace BRILARIA.Librarian
                     MessageBox.Show("HVAC Partners login failed: " + _userStatus + ".", "HVAC Partners", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
                 return _userStatus;
+            }
+        }
+
+        /// <summary>
+        /// The saved log-on, so that the service after a restart and a builder's own process have
+        /// it too. It is protected for this machine, not for one user, so both can read it.
+        /// </summary>
+        private static string SavedLogin
+        {
+            get { return Path.Combine(Paths.ConfigurationDirectory, "HVACLogin.dat"); }
+        }
+
+        private static void Save()
+        {
+            try
+            {
+                var plain = Encoding.UTF8.GetBytes(_userName + "\n" + _password);
+                File.WriteAllBytes(SavedLogin, ProtectedData.Protect(plain, null, DataProtectionScope.LocalMachine));
+            }
+            catch (Exception ex)
+            {
+                EventLogging.WriteLog(ex);
+            }
+        }
+
+        private static void Load()
+        {
+            try
+            {
+                if (File.Exists(SavedLogin))
+                {
+                    var login = Encoding.UTF8.GetString(ProtectedData.Unprotect(File.ReadAllBytes(SavedLogin), null, DataProtectionScope.LocalMachine)).Split(new[] { '\n' }, 2);
+                    _userName = login[0];
+                    _password = login.Length > 1 ? login[1] : null;
+                }
+            }
+            catch (Exception ex)
+            {
+                EventLogging.WriteLog(ex);
             }
         }
 

@@ -702,6 +702,7 @@ namespace BRILARIA.Librarian
             try
             {
                 if (CurrentFile.CompletedInfo.FileClass == FileClassification.Installation ||
+                    CurrentFile.CompletedInfo.FileClass == FileClassification.Patch ||
                     CurrentFile.CompletedInfo.FileClass == FileClassification.Document)
                 {
                     if (!string.IsNullOrEmpty(CurrentFile.CompletedInfo.Pdsg))
@@ -774,6 +775,7 @@ namespace BRILARIA.Librarian
             if (_currentFile != null)
             {
                 if (_currentFile.CompletedInfo.FileClass == FileClassification.Installation ||
+                    _currentFile.CompletedInfo.FileClass == FileClassification.Patch ||
                     _currentFile.CompletedInfo.FileClass == FileClassification.Document)
                 {
                     switch (StatusEnum)

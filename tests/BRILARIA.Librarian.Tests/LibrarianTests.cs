@@ -58,14 +58,20 @@ namespace BRILARIA.Librarian.Tests
         [Fact]
         public void DownloadCompletesValidatesAndIsListedReady()
         {
+            TestInstall.WriteTools("AHU02", "3.0");
             LogOn("wrong");
             var updater = new Updater(true);
             try
             {
-                var file = Installer("software/RTUBuilderSetup.exe", "RTU01", false);
+                var file = Installer("software/AHUBuilderPatch.exe", "AHU02", false);
+                file.CompletedInfo.FileClass = FileClassification.Patch;
                 updater.Download(file);
                 Assert.Contains(file.CompletedInfo, updater.ReadyFiles);
-                Assert.Equal(File.ReadAllText(Path.Combine(TestInstall.Site, "software", "RTUBuilderSetup.exe")), File.ReadAllText(file.OutPath));
+                Assert.Equal(File.ReadAllText(Path.Combine(TestInstall.Site, "software", "AHUBuilderPatch.exe")), File.ReadAllText(file.OutPath));
+                // the patched tool now waits for its installation, which the controller offers
+                var tool = UserConfig.Serial.Tools.Single(x => x.ID == "AHU02");
+                Assert.Equal(ComponentStatus.Pending_Installation, tool.Status);
+                Assert.Same(file.CompletedInfo, tool.CompleteFile);
 
                 // a log-on-only file without a working log-on is kept queued and the status asks for a login
                 var secure = Installer("secure/SecureToolSetup.exe", "SEC03", true);
@@ -115,8 +121,11 @@ namespace BRILARIA.Librarian.Tests
         [Fact]
         public void LibraryAgentListsAndFetchesABuildersFiles()
         {
+            // a local copy written before the file's date in the manifest is replaced, not appended to
             var local = Path.Combine(Paths.LibraryPath, "RTUBuilder", "RT100_ProductData.pdf");
-            if (File.Exists(local)) File.Delete(local);
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            File.WriteAllText(local, "stale");
+            File.SetLastWriteTime(local, new DateTime(2025, 1, 1));
             using (var agent = new LibraryAgent("RTUBuilder"))
             {
                 var available = agent.GetAvailableFiles("<LibrarianFileRequests><LibrarianFileRequest><Model>rt100</Model><Voltage>460</Voltage></LibrarianFileRequest></LibrarianFileRequests>");
@@ -129,6 +138,28 @@ namespace BRILARIA.Librarian.Tests
                 // a file type stands in for the source
                 var drawings = agent.GetFile("<LibrarianFileRequests><LibrarianFileRequest><Model>RT100</Model><FileType>dwg</FileType></LibrarianFileRequest></LibrarianFileRequests>");
                 Assert.Equal(new[] { Path.Combine(Paths.LibraryPath, "RTUBuilder", "RT100_Wiring.dwg") }, drawings);
+
+                // an outdated copy that the portal no longer serves is still returned
+                File.WriteAllText(drawings[0], "old drawing");
+                File.SetLastWriteTime(drawings[0], new DateTime(2025, 1, 1));
+                File.Delete(Path.Combine(TestInstall.Site, "files", "0C", "RT100_Wiring.dwg"));
+                Assert.Equal(drawings, agent.GetFile("<LibrarianFileRequests><LibrarianFileRequest><Source>RT100_Wiring.dwg</Source></LibrarianFileRequest></LibrarianFileRequests>"));
+                Assert.Equal("old drawing", File.ReadAllText(drawings[0]));
+
+                // the log-on the controller gave the service serves a builder's process, which holds
+                // none of its own; the file goes to the destination the request names
+                HVACLogin.Silent = true;
+                Assert.Equal(HVACLoginStatus.LoggedIn, new LibrarianService.LibrarianWCF().UpdateHVACLogin(new WebUser { UserName = TestInstall.User, Password = TestInstall.Password }));
+                Assert.DoesNotContain(TestInstall.Password, File.ReadAllText(Path.Combine(Paths.ConfigurationDirectory, "HVACLogin.dat")));
+                foreach (var field in new[] { "_userName", "_password" })
+                    typeof(HVACLogin).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                HVACLogin.LogOff();
+                var destination = Path.Combine(TestInstall.Root, "project", "RT100_Guide.pdf");
+                var guide = agent.GetFile("<LibrarianFileRequests><LibrarianFileRequest><Source>RT100_Guide.pdf</Source><Destination>" + destination +
+                    "</Destination><RequiresLogin>true</RequiresLogin></LibrarianFileRequest></LibrarianFileRequests>");
+                Assert.Equal(new[] { destination }, guide);
+                Assert.Equal(File.ReadAllText(Path.Combine(TestInstall.Site, "files", "0F", "RT100_Guide.pdf")), File.ReadAllText(destination));
+                Assert.Equal(HVACLoginStatus.LoggedIn, HVACLogin.UserStatus);
 
                 var refused = Assert.Throws<Exception>(() => agent.GetFile(agent.GetBlankXML()));
                 Assert.Equal("Request is invalid. Please check the provided parameters.", refused.Message);

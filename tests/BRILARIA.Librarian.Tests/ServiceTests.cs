@@ -88,7 +88,10 @@ namespace BRILARIA.Librarian.Tests
             Assert.Contains("Sequence contains no matching element", TestInstall.Log());
 
             wcf.GetNewTool("CHL04");
-            Assert.Equal("0.0", LightningSerial.Deserialize<XBF110>(tools).Tools.Single(x => x.Pdsg == "CHL04").Version);
+            var saved = LightningSerial.Deserialize<XBF110>(tools);
+            Assert.Equal("0.0", saved.Tools.Single(x => x.Pdsg == "CHL04").Version);
+            Assert.Equal("2.0", saved.Tools.Single(x => x.Pdsg == "RTU01").Version);
+            Assert.True(UserConfig.Serial.Tools.Single(x => x.ID == "CHL04").UpdateSelf);
         }
     }
 }

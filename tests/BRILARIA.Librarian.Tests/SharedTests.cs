@@ -82,18 +82,6 @@ namespace BRILARIA.Librarian.Tests
         }
 
         [Fact]
-        public void AddEntryRecordsANewToolAsNotInstalled()
-        {
-            TestInstall.WriteTools("RTU01", "2.0");
-            InstalledTools.AddEntry(new XBFComponentsComponent { Pdsg = "CHL04", Name = "Chiller Builder" });
-
-            var saved = LightningSerial.Deserialize<XBF110>(Path.Combine(Paths.XBFPath, "tools.xml"));
-            Assert.Equal("0.0", saved.Tools.Single(x => x.Pdsg == "CHL04").Version);
-            Assert.Equal("2.0", saved.Tools.Single(x => x.Pdsg == "RTU01").Version);
-            Assert.True(UserConfig.Serial.Tools.Single(x => x.ID == "CHL04").UpdateSelf);
-        }
-
-        [Fact]
         public void ToolsFileKeepsElementsTheLibrarianDoesNotRead()
         {
             File.WriteAllText(Path.Combine(Paths.XBFPath, "tools.xml"),
