@@ -95,8 +95,8 @@ namespace BRILARIA.Library.General
 
         /// <summary>
         /// Fetches a newer copy beside the local one, since a download resumes onto an existing
-        /// file, and puts it in place only once it is whole; while the fetch fails, the old copy
-        /// stays.
+        /// file, and puts it in place only once it passes validation; while the fetch fails, the
+        /// old copy stays.
         /// </summary>
         private void Refetch(LibrarianFileRequest Request, string LocalPath)
         {
