@@ -64,14 +64,14 @@ namespace BRILARIA.Library.General
                     {
                         Refetch(match, local);
                     }
-                    if (File.Exists(local) && !string.IsNullOrEmpty(request.Destination))
+                    if (File.Exists(local))
                     {
-                        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(request.Destination)));
-                        File.Copy(local, request.Destination, true);
-                        files.Add(request.Destination);
-                    }
-                    else if (File.Exists(local))
-                    {
+                        if (!string.IsNullOrEmpty(request.Destination))
+                        {
+                            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(request.Destination)));
+                            File.Copy(local, request.Destination, true);
+                            local = request.Destination;
+                        }
                         files.Add(local);
                     }
                     else
