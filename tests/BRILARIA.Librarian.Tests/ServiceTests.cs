@@ -24,12 +24,13 @@ namespace BRILARIA.Librarian.Tests
             Assert.False(File.Exists(masterTools));
 
             var tool = Path.Combine(TestInstall.Root, "LibrarianTool.xml");
-            File.WriteAllText(tool, "<?xml version=\"1.0\"?>\r\n<XBF110><Tools><Tool><Pdsg>LIB00</Pdsg><Version>1.0</Version><Installed /></Tool></Tools></XBF110>");
+            File.WriteAllText(tool, "<?xml version=\"1.0\"?>\r\n<XBF110><Tools><Tool><Pdsg>LIB00</Pdsg><Version>1.0</Version><Installed /></Tool>" +
+                "<Tool><Pdsg>LIB01</Pdsg><Version>2.0</Version><Installed /></Tool></Tools></XBF110>");
             Program.Main(new[] { tool });
 
             var written = LightningSerial.Deserialize<XBF110>(tools);
-            Assert.Equal("LIB00", written.Tools.Single().Pdsg);
-            Assert.Equal("True", written.Tools.Single().Installed);
+            Assert.Equal(new[] { "LIB00", "LIB01" }, written.Tools.Select(x => x.Pdsg));
+            Assert.All(written.Tools, x => Assert.Equal("True", x.Installed));
             Assert.Equal(File.ReadAllText(tools), File.ReadAllText(masterTools));
         }
 

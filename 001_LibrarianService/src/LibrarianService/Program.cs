@@ -33,7 +33,7 @@ namespace LibrarianService
                         }
                         newTools = newTools.Replace("<Installed />", "<Installed>True</Installed>");
                         int pos1 = newTools.IndexOf("<Tool>");
-                        int pos2 = newTools.IndexOf("</Tool>") + 7;
+                        int pos2 = newTools.LastIndexOf("</Tool>") + 7;
 
                         newTools = "<XBF110>" + Environment.NewLine + "<Tools>" + Environment.NewLine + newTools.Substring(pos1, pos2 - pos1) + Environment.NewLine + "</Tools>" + Environment.NewLine + "</XBF110>";
                         EventLogging.WriteLog("Writing Initial Tools file.");
@@ -45,7 +45,7 @@ namespace LibrarianService
                         {
                             writer.Write(newTools);
                         }
-                        File.Copy(destFile, masterDestFile);
+                        File.Copy(destFile, masterDestFile, true);
                     }
                 }
                 catch (Exception ex)
@@ -193,14 +193,17 @@ namespace LibrarianService
                         EventLogging.WriteLog(e);
                     }
                 }
-                try
+                else
                 {
-                    SetHost();
-                }
-                catch (Exception e)
-                {
-                    EventLogging.WriteLog("Failed to open listener.");
-                    EventLogging.WriteLog(e);
+                    try
+                    {
+                        SetHost();
+                    }
+                    catch (Exception e)
+                    {
+                        EventLogging.WriteLog("Failed to open listener.");
+                        EventLogging.WriteLog(e);
+                    }
                 }
             }
         }

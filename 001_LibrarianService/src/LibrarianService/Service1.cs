@@ -297,24 +297,31 @@ namespace LibrarianService
                 for (int i = 0; i < 5; i++)
                 {
                     EventLogging.WriteLog("Attempting to start service. Round: " + i);
-                    ServiceController service = new ServiceController(this.ServiceName);
-                    EventLogging.WriteLog("Current status: " + service.Status);
-                    if (service.Status != ServiceControllerStatus.StartPending && service.Status != ServiceControllerStatus.Running && service.Status != ServiceControllerStatus.StopPending)
+                    using (ServiceController service = new ServiceController(this.ServiceName))
                     {
-                        service.Start();
-                    };
-                    // If the service does not reach Running within the timeout, WaitForStatus
-                    // throws, which leaves the loop at the catch. In that case later rounds do not
-                    // run.
-                    service.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 15));
-                    if (service.Status == ServiceControllerStatus.Running)
-                    {
-                        EventLogging.WriteLog("Service started - StartProject");
-                        break;
-                    }
-                    else
-                    {
-                        EventLogging.WriteLog("Service Failed to Start - StartProject");
+                        EventLogging.WriteLog("Current status: " + service.Status);
+                        if (service.Status != ServiceControllerStatus.StartPending && service.Status != ServiceControllerStatus.Running && service.Status != ServiceControllerStatus.StopPending)
+                        {
+                            service.Start();
+                        };
+                        // If the service does not reach Running within the timeout, WaitForStatus
+                        // throws; the round counts as failed and the next round runs.
+                        try
+                        {
+                            service.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 15));
+                        }
+                        catch (System.ServiceProcess.TimeoutException)
+                        {
+                        };
+                        if (service.Status == ServiceControllerStatus.Running)
+                        {
+                            EventLogging.WriteLog("Service started - StartProject");
+                            break;
+                        }
+                        else
+                        {
+                            EventLogging.WriteLog("Service Failed to Start - StartProject");
+                        };
                     };
                 };
             }
