@@ -26,10 +26,11 @@ namespace BRILARIA.Library.Shared {
         public static bool Serialize<T>(string Document, T XmlSerial) {
             try {
                 var serialFormat = new System.Xml.Serialization.XmlSerializer(typeof(T));
-                var stream = new StreamWriter(Document);
-                serialFormat.Serialize(stream, XmlSerial);
-                stream.Close();
-                stream.Dispose();
+                using (var stream = new StreamWriter(Document)) {
+                    serialFormat.Serialize(stream, XmlSerial);
+                    stream.Close();
+                    stream.Dispose();
+                }
                 return true;
             } catch (Exception ex) {
                 EventLogging.WriteLog(ex);
@@ -55,41 +56,43 @@ namespace BRILARIA.Library.Shared {
                 var request = (HttpWebRequest)WebRequest.Create(sourceURI);
                 // assign default user credentials
                 request.Credentials = CredentialCache.DefaultCredentials;
-                // get the response source
-                var response = (HttpWebResponse)request.GetResponse();
-                var inputStream = response.GetResponseStream();
-                // create temp object
-                var tempFilePath = Destination + ".TEMP";
-                // A temp file left by an earlier failed run is removed first, so old bytes are
-                // never mixed into the new download.
-                if (File.Exists(tempFilePath)) {
-                    File.Delete(tempFilePath);
-                }
-                // create the file writer
-                Stream outputFile = new FileStream(tempFilePath, FileMode.Create);
-                var bytesCopied = 0;
-                var temporaryBuffer = new byte[4096];
-                while ((bytesCopied = inputStream.Read(temporaryBuffer, 0, temporaryBuffer.Length)) > 0) {
-                    outputFile.Write(temporaryBuffer, 0, bytesCopied);
-                    outputFile.Flush();
-                }
-                // close object
-                outputFile.Close();
-                outputFile.Dispose();
-                // the response holds one of the few connections allowed to the host until closed
-                response.Close();
-                // The destination is only replaced after the download validates as T. An invalid
-                // download is left in the .TEMP file, and the old file is kept.
-                if (FileValidation.ValidateXML<T>(tempFilePath)) {
-                    // transfer file
-                    if (File.Exists(Destination)) {
-                        File.Delete(Destination);
+                // get the response source; it is closed however the download ends
+                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var inputStream = response.GetResponseStream()) {
+                    // create temp object
+                    var tempFilePath = Destination + ".TEMP";
+                    // A temp file left by an earlier failed run is removed first, so old bytes are
+                    // never mixed into the new download.
+                    if (File.Exists(tempFilePath)) {
+                        File.Delete(tempFilePath);
                     }
-                    // File.Move does not overwrite, which is why the existing destination is
-                    // deleted just before it.
-                    File.Move(tempFilePath, Destination);
-                } else {
-                    EventLogging.WriteLog("XML File Download is invalid: " + tempFilePath);
+                    // create the file writer, closed even when the read fails midway
+                    using (Stream outputFile = new FileStream(tempFilePath, FileMode.Create)) {
+                        var bytesCopied = 0;
+                        var temporaryBuffer = new byte[4096];
+                        while ((bytesCopied = inputStream.Read(temporaryBuffer, 0, temporaryBuffer.Length)) > 0) {
+                            outputFile.Write(temporaryBuffer, 0, bytesCopied);
+                            outputFile.Flush();
+                        }
+                        // close object
+                        outputFile.Close();
+                        outputFile.Dispose();
+                    }
+                    // the response holds one of the few connections allowed to the host until closed
+                    response.Close();
+                    // The destination is only replaced after the download validates as T. An invalid
+                    // download is left in the .TEMP file, and the old file is kept.
+                    if (FileValidation.ValidateXML<T>(tempFilePath)) {
+                        // transfer file
+                        if (File.Exists(Destination)) {
+                            File.Delete(Destination);
+                        }
+                        // File.Move does not overwrite, which is why the existing destination is
+                        // deleted just before it.
+                        File.Move(tempFilePath, Destination);
+                    } else {
+                        EventLogging.WriteLog("XML File Download is invalid: " + tempFilePath);
+                    }
                 }
             } catch (Exception ex) {
                 // All failures, whether network, file or validation, are only logged. Callers

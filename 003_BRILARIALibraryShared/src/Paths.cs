@@ -88,9 +88,10 @@ namespace BRILARIA.Library.Shared {
             }
             // setup default paths
             try {
-                if (string.IsNullOrEmpty(_xbfPath)) {
+                if (string.IsNullOrEmpty(_xbfPath) || !_xbfPath.Contains("E20-II")) {
                     // The first drive, in drive-letter order, that has an E20-II folder wins. If
-                    // none has one, _e20Path stays unset and no other folder is set up.
+                    // none has one, _e20Path stays unset and no other folder is set up. A framework
+                    // path outside an E20-II folder gives no root either, so the drives are searched.
                     var drives = Directory.GetLogicalDrives();
                     foreach (var str in drives.Where(drive => Directory.Exists(Path.Combine(drive, "E20-II")))) {
                         _e20Path = Path.Combine(str, "E20-II");
@@ -98,8 +99,7 @@ namespace BRILARIA.Library.Shared {
                     }
                 } else {
                     // This keeps everything up to and including "E20-II". For example,
-                    // "C:\E20-II\XBF\CODE" gives "C:\E20-II". If the name is absent, IndexOf gives
-                    // -1, so the length is 5 and the result is the first five characters.
+                    // "C:\E20-II\XBF\CODE" gives "C:\E20-II".
                     _e20Path = _xbfPath.Substring(0, _xbfPath.IndexOf("E20-II") + 6);
                 }
             } catch (Exception ex) {
@@ -133,7 +133,10 @@ namespace BRILARIA.Library.Shared {
                         _xbfPath = Path.Combine(_e20Path, Configurations.FrameworkPDSG, "CODE");
                         if (regKey != null) {
                             try {
-                                regKey.SetValue("BinPath", _xbfPath);
+                                // the key read above may be open for reading only
+                                using (var writable = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Carrier\XBF11")) {
+                                    writable.SetValue("BinPath", _xbfPath);
+                                }
                             } catch (Exception ex) {
                                 // A failed registry write is shown to the user rather than logged,
                                 // and setup continues with the derived path.
@@ -147,6 +150,9 @@ namespace BRILARIA.Library.Shared {
             } catch (Exception ex) {
                 EventLogging.WriteLog("Extension path definitions failed.");
                 EventLogging.WriteLog(ex);
+            }
+            if (regKey != null) {
+                regKey.Close();
             }
         }
 

@@ -22,6 +22,10 @@ namespace BRILARIA.Librarian.Tests
         [Fact]
         public void MasterManifestIsFetchedWhenTheLocalCopyIsMissing()
         {
+            // fetches that fail after the portal answered give their connection back
+            for (int i = 0; i < 3; i++)
+                LightningSerial.GetFile<master>("127.0.0.1:" + TestInstall.Port + "/library/manifest_master.xml", Path.Combine(TestInstall.Root, "no-such-folder", "manifest_master.xml"));
+
             var local = Path.Combine(Paths.ManifestDirectory, "manifest_master.xml");
             File.Delete(local);
             ManifestMaster.Reload();
