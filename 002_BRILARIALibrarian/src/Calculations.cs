@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BRILARIA.Library.Shared;
 
 namespace BRILARIA.Librarian
@@ -20,9 +21,10 @@ namespace BRILARIA.Librarian
 
             bool outdated = false;
             double value, value2;
-            // Both strings parse as one number only when they hold at most one dot, for example
-            // "1.5" below "2.0".
-            if (double.TryParse(CurrentlyInstalledVersion, out value) && double.TryParse(LatestVersion, out value2))
+            // Both strings parse as one number only when they are plain digits, for example "3"
+            // below "10"; dotted versions compare segment by segment below, so "1.5" is below "1.10".
+            if (double.TryParse(CurrentlyInstalledVersion, NumberStyles.None, CultureInfo.InvariantCulture, out value) &&
+                double.TryParse(LatestVersion, NumberStyles.None, CultureInfo.InvariantCulture, out value2))
             {
                 if (value < value2)
                 {
@@ -34,8 +36,9 @@ namespace BRILARIA.Librarian
                 List<string> installed = CurrentlyInstalledVersion.ToUpper().Split('.').ToList<string>();
                 List<string> latest = LatestVersion.ToUpper().Split('.').ToList<string>();
 
-                // Extra segments on the longer side are ignored, so "1.2" and "1.2.1" compare as
-                // equal.
+                // A segment missing on the installed side counts as 0, so "1.2" is below "1.2.1";
+                // extra installed segments are ignored.
+                while (installed.Count < latest.Count) { installed.Add("0"); }
                 for (int slots = 0; slots < installed.Count && slots < latest.Count; slots++)
                 {
                     if (double.TryParse(installed[slots], out value) && double.TryParse(latest[slots], out value2))
@@ -52,13 +55,16 @@ namespace BRILARIA.Librarian
                     }
                     else
                     {
+                        // Digit runs are padded to the same width, so "10A" against "9A" is
+                        // decided by 10 against 9.
+                        int width = Math.Max(installed[slots].Length, latest[slots].Length);
+                        installed[slots] = Regex.Replace(installed[slots], "[0-9]+", m => m.Value.PadLeft(width, '0'));
+                        latest[slots] = Regex.Replace(latest[slots], "[0-9]+", m => m.Value.PadLeft(width, '0'));
                         int letter;
                         for (letter = 0; letter < installed[slots].Length && letter < latest[slots].Length; letter++)
                         {
                             char inst = installed[slots][letter];
 
-                            // Each character is compared on its own, so "10" against "9" is
-                            // decided by '1' against '9'.
                             if (double.TryParse(inst.ToString(), out value)
                                 && double.TryParse(latest[slots][letter].ToString(), out value2))
                             {
@@ -77,6 +83,11 @@ namespace BRILARIA.Librarian
                             else if (installed[slots][letter] < latest[slots][letter])
                             {
                                 outdated = true;
+                                break;
+                            }
+                            else if (installed[slots][letter] > latest[slots][letter])
+                            {
+                                return false;
                             }
                         }
                         // Reached even after a break on a smaller digit, so any latest slot of at
@@ -84,6 +95,11 @@ namespace BRILARIA.Librarian
                         if (latest[slots].Length >= letter + 1)
                         {
                             outdated = true;
+                        }
+                        // An outdated slot decides; later slots are not compared.
+                        if (outdated)
+                        {
+                            break;
                         }
                     }
                 }

@@ -57,8 +57,8 @@ namespace BRILARIA.Librarian
                     }
                 }
 
-                // Any exception here is only logged, so _updater can stay null and later calls
-                // such as Dispose or GetStatus would then throw.
+                // Any exception here is logged and passed on, so no catalog without an updater
+                // is handed out.
                 _updater = new Updater(true);
                 // A change to the user configuration triggers a full Reload.
                 UserConfig.UpdateEvent += UserConfig_UpdateEvent;
@@ -69,6 +69,7 @@ namespace BRILARIA.Librarian
             {
                 EventLogging.WriteLog("Error in constructor");
                 EventLogging.WriteLog(ex);
+                throw;
             }
         }
 
@@ -79,6 +80,8 @@ namespace BRILARIA.Librarian
 
         public void Dispose()
         {
+            UserConfig.UpdateEvent -= UserConfig_UpdateEvent;
+            InstalledTools.UpdateEvent -= CleanseCompletedFileList;
             _updater.Dispose();
             GC.SuppressFinalize(this);
         }
@@ -179,12 +182,12 @@ namespace BRILARIA.Librarian
                         }
                     });
 
-                    // Deletion retries every five seconds until it succeeds, because a file still
-                    // held open by the finishing installer cannot be deleted yet; the lock is held
-                    // throughout, so a file that stays locked blocks every later cleanse.
+                    // Deletion retries every five seconds for a minute, because a file still held
+                    // open by the finishing installer cannot be deleted yet; a file that cannot be
+                    // deleted by then stays listed for the next cleanse.
                     SanitationList.ForEach(x =>
                     {
-                        while (true)
+                        for (int tries = 0; tries < 12; tries++)
                         {
                             try
                             {
@@ -205,7 +208,8 @@ namespace BRILARIA.Librarian
                         }
                         // Removal from ReadyFiles happens only after the delete loop ends, so a
                         // queued file never leaves the list while it still exists on disk.
-                        _updater.ReadyFiles.Remove(x);
+                        if (!File.Exists(x.FileName))
+                            _updater.ReadyFiles.Remove(x);
                     });
                 }
             }

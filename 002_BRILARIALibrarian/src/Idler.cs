@@ -27,12 +27,17 @@ namespace BRILARIA.Librarian
             // calls block about _sampleLimiter seconds when sampling.
             if (_lastSample.Add(new TimeSpan(0, 1, 0)) < DateTime.Now) 
             {
-                PerformanceCounter pc = new PerformanceCounter("PhysicalDisk", "% Idle Time", "_Total");
                 double samples = 0;
-                for (int i = 0; i < _sampleLimiter; i++) 
+                using (PerformanceCounter pc = new PerformanceCounter("PhysicalDisk", "% Idle Time", "_Total"))
                 {
-                    samples += pc.NextValue();
-                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(1));
+                    // a rate counter's first reading is always zero, so it only starts the first
+                    // interval and each sample is read a second later
+                    pc.NextValue();
+                    for (int i = 0; i < _sampleLimiter; i++) 
+                    {
+                        System.Threading.Thread.Sleep(TimeSpan.FromSeconds(1));
+                        samples += pc.NextValue();
+                    }
                 }
 
                 // Average of % Idle Time; with 10 samples summing 650 the average is 65, which

@@ -30,17 +30,19 @@ namespace BRILARIA.Librarian
         public string BuilderID
         {
             get { return _builderID; }
-            // Failures are logged and swallowed, so a bad builder leaves the earlier catalog (or
-            // null) in place.
+            // Failures are logged and swallowed, so a bad builder leaves the earlier builder and
+            // its catalog (or null) in place.
             set
             {
                 try
                 {
                     EventLogging.SetDefaultLog(value);
-                    _builderID = value;
-                    // Each assignment builds a fresh catalog and replaces the old one without
-                    // disposing it.
+                    // Each assignment builds a fresh catalog and disposes the one it replaces.
+                    var previous = _catalog;
                     _catalog = new DocumentCatalog(value);
+                    _builderID = value;
+                    if (previous != null)
+                        previous.Dispose();
                     EventLogging.WriteLog("Librarian for " + value + " has Started");
                 }
                 catch (Exception Exception)
@@ -59,8 +61,7 @@ namespace BRILARIA.Librarian
         }
 
         /// <summary>
-        /// Exceptions are logged, not thrown, so a caller only sees the failure later when _catalog
-        /// is still null.
+        /// Exceptions are logged and passed on, so a caller sees why the builder has no catalog.
         /// </summary>
         public LibraryAgent(string Builder)
         {
@@ -74,6 +75,7 @@ namespace BRILARIA.Librarian
             catch (Exception Exception)
             {
                 EventLogging.WriteLog(Exception);
+                throw;
             }
         }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using BRILARIA.Library.Shared;
 
 namespace BRILARIA.Librarian
@@ -21,9 +22,8 @@ namespace BRILARIA.Librarian
 
                 if (Path.GetExtension(DownloadToParse.FileName) == ".exe")
                 {
-                    // This replaces every ".exe" occurrence in the address, not only the one at
-                    // the end.
-                    DownloadToParse.Source = DownloadToParse.Source.Replace(".exe", ".aspx");
+                    // Only the extension at the end of the address is replaced.
+                    DownloadToParse.Source = Regex.Replace(DownloadToParse.Source, @"\.exe$", ".aspx");
                 }
             }
 
@@ -42,6 +42,7 @@ namespace BRILARIA.Librarian
 
             MD5 md5 = MD5.Create();
             var result = md5.ComputeHash(Encoding.UTF8.GetBytes(Filename.ToUpper()));
+            md5.Dispose();
             result.ToList().ForEach(x =>
             {
                 TwoDigitHash.Append(x.ToString("x2"));
@@ -65,7 +66,10 @@ namespace BRILARIA.Librarian
             {
                 Output = Output.Replace("https:/", "https://");
             }
+            // a network share keeps its leading double backslash
+            string share = Output.StartsWith("\\\\") ? "\\" : "";
             while (Output.Contains("\\\\")) Output = Output.Replace("\\\\", "\\");
+            Output = share + Output;
 
             return Output;
         }

@@ -401,6 +401,8 @@ namespace BRILARIA.Librarian
                         EventLogging.WriteLog("Login has timed out.");
                         if (_asService)
                             _localProcessing.Enqueue(CurrentFile);
+                        HideStatusForm();
+                        _currentFile = null;
                         return;
                     }
                     if(LoginCheck == HVACLoginStatus.ProxyError)
@@ -408,6 +410,8 @@ namespace BRILARIA.Librarian
                         UpdateStatus(CatalogStatuses.Idle, "Login has run into a proxy error.");
                         if (_asService)
                             _localProcessing.Enqueue(CurrentFile);
+                        HideStatusForm();
+                        _currentFile = null;
                         return;
                     }
                     UpdateStatusForm("Logged in to HVAC Partners ->" + CurrentFile.Source);
@@ -416,6 +420,15 @@ namespace BRILARIA.Librarian
 
                 long size = 0;
                 string header = "";
+
+                // A file that an older version of this tool left at the same path is not a partial
+                // of this one, so it is downloaded anew instead of resumed.
+                var previous = UserConfig.Serial.Tools.Where(x => CurrentFile.CompletedInfo != null && x.ID == CurrentFile.CompletedInfo.Pdsg).Select(x => x.CompleteFile).FirstOrDefault();
+                if (previous != null && previous.FileName == CurrentFile.OutPath && Calculations.Outdated(previous, CurrentFile.CompletedInfo))
+                {
+                    File.Delete(CurrentFile.OutPath);
+                    CurrentFile.StartPoint = 0;
+                }
 
                 if (!File.Exists ( CurrentFile.OutPath ))
                 {
@@ -465,9 +478,9 @@ namespace BRILARIA.Librarian
                         if (_asService)
                         {
                             UpdateComponentStatus(CurrentFile, ComponentStatus.Pending_Download, size, totalSize);
-                            // Only the bytes from this session are counted in size, so StartPoint
-                            // becomes the session total, not the file length.
-                            CurrentFile.StartPoint = size;
+                            // The bytes from this session are added to the start point, so it
+                            // stays the file's length.
+                            CurrentFile.StartPoint += size;
                             paused = true;
                             break;
                         }
@@ -530,13 +543,15 @@ namespace BRILARIA.Librarian
             }
             catch (System.Net.WebException WebExp)
             {
+                // the error's own response holds a connection to the host until it is closed
+                if (WebExp.Response != null)
+                    WebExp.Response.Close();
                 // A 416 means the requested range starts at or past the end of the remote file, so
                 // the local copy is taken as complete and moved to the ready list without
                 // validation.
                 if (WebExp.Message.Contains("(416)"))
                 {
-                    // The response is not closed here because GetResponse threw before one was
-                    // assigned for this request.
+                    // GetResponse threw before _currentResponse was assigned for this request.
                     this._localStream.Close();
                     this._currentResponse = null;
                     EventLogging.WriteLog("File is already downloaded. " + CurrentFile.OutPath);
@@ -553,7 +568,7 @@ namespace BRILARIA.Librarian
                     EventLogging.WriteLog("Forbidden from remote server: " + CurrentFile.Source);
                     // On 403 the session is logged off so the next login-required file starts a
                     // fresh login.
-                    if (_currentFile.RequiresLogin)
+                    if (CurrentFile.RequiresLogin)
                         HVACLogin.LogOff();
 
                     this._localStream.Close();
@@ -653,7 +668,7 @@ namespace BRILARIA.Librarian
                         if (File.Exists(CurrentFile.OutPath))
                             File.Delete(CurrentFile.OutPath);
 
-                        if (_currentFile.RequiresLogin)
+                        if (CurrentFile.RequiresLogin)
                             HVACLogin.LogOff();
 
                         if (_asService)
@@ -676,8 +691,9 @@ namespace BRILARIA.Librarian
                     if (this._currentResponse != null)
                         this._currentResponse.Close();
                     this._currentResponse = null;
-                    // Any non-web exception also discards the partial file before requeueing.
-                    if(File.Exists(CurrentFile.OutPath))
+                    // Any non-web exception also discards the partial file before requeueing,
+                    // except when the updater is being disposed, which keeps it for the next resume.
+                    if(File.Exists(CurrentFile.OutPath) && !_destroy)
                         File.Delete(CurrentFile.OutPath);
                     if (_asService)
                     {

@@ -73,6 +73,14 @@ namespace BRILARIA.Librarian.Tests
                 Assert.Equal(ComponentStatus.Pending_Installation, tool.Status);
                 Assert.Same(file.CompletedInfo, tool.CompleteFile);
 
+                // a newer version for the same path replaces the older complete file, not resumes it
+                var portalPatch = Path.Combine(TestInstall.Site, "software", "AHUBuilderPatch.exe");
+                File.WriteAllText(portalPatch, "MZ sample installer AHUBuilderPatch 2.1 with more bytes");
+                var newer = new DownloadFile(file.Source, file.OutPath, false, 0,
+                    new CompletedFile("AHU02", "AHU02", file.OutPath, "1.0", "2.1", FileClassification.Patch, null), FileClassification.Installation, "");
+                updater.Download(newer);
+                Assert.Equal(File.ReadAllText(portalPatch), File.ReadAllText(file.OutPath));
+
                 // a log-on-only file without a working log-on is kept queued and the status asks for a login
                 var secure = Installer("secure/SecureToolSetup.exe", "SEC03", true);
                 updater.Download(secure);
@@ -80,6 +88,15 @@ namespace BRILARIA.Librarian.Tests
                 Assert.False(File.Exists(secure.OutPath));
                 Assert.Contains(secure, updater.FileQueue);
                 Assert.DoesNotContain(secure.CompletedInfo, updater.ReadyFiles);
+
+                // a builder's own download that the portal refuses ends without an error and leaves no empty file
+                using (var interactive = new Updater(false))
+                {
+                    HVACLogin.Silent = true;
+                    var refused = Installer("secure/SecureToolSetup.exe", "SEC03", false);
+                    interactive.Download(refused);
+                    Assert.False(File.Exists(refused.OutPath));
+                }
             }
             finally
             {
@@ -98,6 +115,14 @@ namespace BRILARIA.Librarian.Tests
                 var whole = File.ReadAllText(Path.Combine(TestInstall.Site, "secure", "SecureToolSetup.exe"));
                 Directory.CreateDirectory(Path.GetDirectoryName(file.OutPath));
                 File.WriteAllText(file.OutPath, whole.Substring(0, 10));
+                // paused by the user after the resumed part, in the downloader's turns: the next
+                // resume starts at the file's end
+                var current = typeof(Updater).GetField("_currentFile", BindingFlags.NonPublic | BindingFlags.Instance);
+                UserConfig.Serial.DisableAll = true;
+                current.SetValue(updater, file);
+                updater.Download(file);
+                UserConfig.Serial.DisableAll = false;
+                current.SetValue(updater, updater.FileQueue.Dequeue());
                 updater.Download(file);
                 Assert.Equal(whole, File.ReadAllText(file.OutPath));
                 Assert.Contains(file.CompletedInfo, updater.ReadyFiles);
@@ -178,6 +203,9 @@ namespace BRILARIA.Librarian.Tests
             Assert.False(Calculations.Outdated("1.2.10", "1.2.9"));
             Assert.True(Calculations.Outdated("1.2A", "1.2B"));
             Assert.False(Calculations.Outdated("1.2B", "1.2A"));
+            Assert.True(Calculations.Outdated("1.5", "1.10"));
+            Assert.True(Calculations.Outdated("1.2", "1.2.1"));
+            Assert.False(Calculations.Outdated("10A", "9A"));
         }
 
         [Fact]
@@ -189,6 +217,9 @@ namespace BRILARIA.Librarian.Tests
 
             var program = URLParser.Parse(new DownloadFile("http://host/%TwoDigitHashCode%/Tool.exe", "Tool.exe", false, 0, null, FileClassification.Document, "Tool.exe"));
             Assert.Equal("http://host/06/Tool.aspx", program.Source);
+
+            var share = URLParser.Parse(new DownloadFile("http://host/a.pdf", @"\\server\share\\a.pdf", false, 0, null, FileClassification.Document, ""));
+            Assert.Equal(@"\\server\share\a.pdf", share.OutPath);
 
             var unnamed = URLParser.Parse(new DownloadFile("http://host/%TwoDigitHashCode%/Tool.exe", "Tool.exe", false, 0, null, FileClassification.Document, ""));
             Assert.Equal("http://host/%TwoDigitHashCode%/Tool.exe", unnamed.Source);

@@ -338,7 +338,7 @@ namespace BRILARIA.Librarian.XMLSerials {
 
             foreach (var model in models)
             {
-                d.Add(model.ToString(), this.LibraryFileInfo.Where(p => (p.Brand == brand || brand == "") && p.Model.Any(mdl => mdl.ID == model)).Select(p => p.Title));
+                d.Add(model.ToString(), this.LibraryFileInfo.Where(p => (p.Brand == brand || string.IsNullOrEmpty(brand)) && p.Model.Any(mdl => mdl.ID == model)).Select(p => p.Title));
             }
                 
             return d;
