@@ -28,8 +28,6 @@ namespace BRILARIA.Library.Shared {
                 var serialFormat = new System.Xml.Serialization.XmlSerializer(typeof(T));
                 using (var stream = new StreamWriter(Document)) {
                     serialFormat.Serialize(stream, XmlSerial);
-                    stream.Close();
-                    stream.Dispose();
                 }
                 return true;
             } catch (Exception ex) {
@@ -74,12 +72,7 @@ namespace BRILARIA.Library.Shared {
                             outputFile.Write(temporaryBuffer, 0, bytesCopied);
                             outputFile.Flush();
                         }
-                        // close object
-                        outputFile.Close();
-                        outputFile.Dispose();
                     }
-                    // the response holds one of the few connections allowed to the host until closed
-                    response.Close();
                     // The destination is only replaced after the download validates as T. An invalid
                     // download is left in the .TEMP file, and the old file is kept.
                     if (FileValidation.ValidateXML<T>(tempFilePath)) {
