@@ -16,7 +16,7 @@ cat > "$dir/registry/LocalMachine/software/carrier/xbf11/values.xml" <<XML
 <values><value name="BinPath" type="string">$dir/E20-II/XBF/CODE</value></values>
 XML
 sed -e "s#https://dealerportal.example#http://127.0.0.1:$port#" -e "s#files.dealerportal.example#127.0.0.1:$port#" \
-    "$repo/001_LibrarianService/Configuration/LibrarianConfigurations.xml" \
+    "$repo/LibrarianService/Configuration/LibrarianConfigurations.xml" \
     > "$dir/E20-II/ENVIRO/Library/Configuration/LibrarianConfigurations.xml"
 cat > "$dir/E20-II/XBF/CODE/tools.xml" <<XML
 <XBF110>
