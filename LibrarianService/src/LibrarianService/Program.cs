@@ -158,13 +158,13 @@ namespace LibrarianService
             try
             {
                 EventLogging.WriteLog("Setting WCF Host");
-                NetNamedPipeBinding tcpBinding = new NetNamedPipeBinding(NetNamedPipeSecurityMode.None);
-                tcpBinding.SendTimeout = Timeout;
-                tcpBinding.ReceiveTimeout = Timeout;
+                NetNamedPipeBinding pipeBinding = new NetNamedPipeBinding(NetNamedPipeSecurityMode.None);
+                pipeBinding.SendTimeout = Timeout;
+                pipeBinding.ReceiveTimeout = Timeout;
 
                 Host = new ServiceHost(typeof(LibrarianWCF));
                 Host.Faulted += new EventHandler(Host_Faulted);
-                Host.AddServiceEndpoint(typeof(ILibrarianWCF), tcpBinding, "net.pipe://localhost/LibrarianService/LibrarianWCF");
+                Host.AddServiceEndpoint(typeof(ILibrarianWCF), pipeBinding, "net.pipe://localhost/LibrarianService/LibrarianWCF");
                 Host.Open(Timeout);
                 GC.KeepAlive(Host);
             }

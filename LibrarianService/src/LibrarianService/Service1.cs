@@ -197,7 +197,6 @@ namespace LibrarianService
 
                 try
                 {
-                    Action<FileInfo> logRelocater = null;
                     // Logs are moved from the legacy EnviroPath folder into the library folder.
                     // LegacyCleanup in the service later deletes the legacy folder, so this has to
                     // happen before the service first runs.
@@ -207,7 +206,7 @@ namespace LibrarianService
                     
                     if (logs.Exists)
                     {
-                        logs.GetFiles().ToList().ForEach(logRelocater = x =>
+                        logs.GetFiles().ToList().ForEach(x =>
                         {
                             string filename = Path.Combine(newLogFolder, x.Name);
                             // Where the destination already has a file with the same name, the old
@@ -697,7 +696,7 @@ namespace LibrarianService
             };
             LegacyCleanup();
             // The one-second delay, see RecheckConnection.
-            ConnectionOffRerunTimer = new Timer(Convert.ToDouble(1000));
+            ConnectionOffRerunTimer = new Timer(1000);
             ConnectionOffRerunTimer.Elapsed += RecheckConnection;
             EventLogging.WriteLog("Starting Library Service");
             try
