@@ -5,7 +5,7 @@ namespace BRILARIA.Library.Shared {
     /// One service instance handles every call, one at a time. Full exception details are sent back
     /// to clients in faults.
     /// </summary>
-    [ServiceBehavior(IncludeExceptionDetailInFaults = true, MaxItemsInObjectGraph = 2147483647, InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Single)]
+    [ServiceBehavior(IncludeExceptionDetailInFaults = true, MaxItemsInObjectGraph = int.MaxValue, InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Single)]
     public abstract class LibrarianWCF : ILibrarianWCF {
         public abstract LibrarianUserConfig GetUserConfiguration();
         public abstract bool SetUserConfiguration(LibrarianUserConfig NewUserConfig);

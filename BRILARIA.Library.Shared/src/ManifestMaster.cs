@@ -69,8 +69,7 @@ namespace BRILARIA.Library.Shared
 
                         EventLogging.WriteLog("Manifest Source: " + ManifestSource);
 
-                        var saveFileName = masterManifestPath;
-                        _masterManifest = LightningSerial.Deserialize<master>(ManifestSource, saveFileName);
+                        _masterManifest = LightningSerial.Deserialize<master>(ManifestSource, masterManifestPath);
                         EventLogging.WriteLog("New Master Manifest Aquired from: " + ManifestSource + " -> " + masterManifestPath);
                         var masterfileinfo = new FileInfo(masterManifestPath);
                         _lastMaster = masterfileinfo.LastWriteTime;

@@ -57,10 +57,8 @@ namespace BRILARIA.Library.Shared {
         /// </summary>
         static Paths() {
             // setup paths
-            int reloads = 0;
             while (_requiresReload) {
                 _requiresReload = false;
-                reloads += 1;
                 Reload();
             }
         }
@@ -71,16 +69,16 @@ namespace BRILARIA.Library.Shared {
             try {
                 // A missing key returns null rather than throwing. The catch handles cases such as
                 // denied access, after which the drive scan below still runs.
-                regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Carrier\XBF11");
+                regKey = Registry.LocalMachine.OpenSubKey(XBuilderConstants.RootRegistryKey);
                 if (regKey != null) {
                     // This throws if the key exists without a "BinPath" value. That lands in the
                     // catch, so the path falls back to the drive scan.
-                    _xbfPath = regKey.GetValue("BinPath").ToString();
+                    _xbfPath = regKey.GetValue(XBuilderConstants.BinPathRegistryKey).ToString();
 
                 } else {
                     // The key is created here so the path found below can be written back.
                     // CreateSubKey under LocalMachine usually needs administrator rights.
-                    regKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Carrier\XBF11");
+                    regKey = Registry.LocalMachine.CreateSubKey(XBuilderConstants.RootRegistryKey);
                 }
             } catch (Exception ex) {
                 EventLogging.WriteLog("Registry unavailable for path definitions.");
@@ -134,8 +132,8 @@ namespace BRILARIA.Library.Shared {
                         if (regKey != null) {
                             try {
                                 // the key read above may be open for reading only
-                                using (var writable = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Carrier\XBF11")) {
-                                    writable.SetValue("BinPath", _xbfPath);
+                                using (var writable = Registry.LocalMachine.CreateSubKey(XBuilderConstants.RootRegistryKey)) {
+                                    writable.SetValue(XBuilderConstants.BinPathRegistryKey, _xbfPath);
                                 }
                             } catch (Exception ex) {
                                 // A failed registry write is shown to the user rather than logged,
