@@ -96,7 +96,7 @@ namespace BRILARIA.Librarian
                 {
                     // Lists Builder tools that are not obsolete, keyed by their ID; a duplicate ID
                     // throws, and the whole call then returns null.
-                    ComponentManifest.Serial.Components.Where(x => x.Classification == "Builder" && x.Obsolete != -1).ToList().ForEach(y => ReturnList.Add(y.Pdsg, y.Name));
+                    ComponentManifest.Serial.Components.Where(x => x.Classification == "Builder" && x.Obsolete != (int)TrueFalseAsInt.True).ToList().ForEach(y => ReturnList.Add(y.Pdsg, y.Name));
                 }
 
                 else
@@ -241,7 +241,7 @@ namespace BRILARIA.Librarian
 
                                     if (Calculations.Outdated(InstalledItem, MasterVersion))
                                     {
-                                        if (MasterItem.Obsolete != -1)
+                                        if (MasterItem.Obsolete != (int)TrueFalseAsInt.True)
                                         {
                                             EventLogging.WriteLog("Tool is outdated: " + x.Pdsg + " " + InstalledItem + " -> " + MasterVersion);
 
@@ -281,7 +281,7 @@ namespace BRILARIA.Librarian
                                                 var ReturnFile = new DownloadFile("", "", false, 0, null, FileClassification.Document, "")
                                                 {
 
-                                                    RequiresLogin = (x.LoginRequired ?? 0) == -1
+                                                    RequiresLogin = (x.LoginRequired ?? 0) == (int)TrueFalseAsInt.True
                                                 };
 
                                                 if (!string.IsNullOrEmpty(x.URL))
@@ -348,7 +348,7 @@ namespace BRILARIA.Librarian
                                     // This check runs even when the tool is not outdated, so an
                                     // obsolete tool always gets its replacement offered while the
                                     // replacement is missing.
-                                    if (ComponentManifest.Serial.Components.Single(y => y.Pdsg == x.Pdsg).Obsolete == -1)
+                                    if (ComponentManifest.Serial.Components.Single(y => y.Pdsg == x.Pdsg).Obsolete == (int)TrueFalseAsInt.True)
                                     {
                                         EventLogging.WriteLog("Tool is obsolete: " + x.Pdsg + ".");
 
@@ -367,7 +367,7 @@ namespace BRILARIA.Librarian
                                                 var upgradefile = new DownloadFile("", "", false, 0, null, FileClassification.Document, "")
                                                 {
 
-                                                    RequiresLogin = (UpgradeItem.LoginRequired ?? 0) == -1
+                                                    RequiresLogin = (UpgradeItem.LoginRequired ?? 0) == (int)TrueFalseAsInt.True
                                                 };
 
                                                 if (!String.IsNullOrEmpty(UpgradeItem.URL))
@@ -460,11 +460,9 @@ namespace BRILARIA.Librarian
 
         private bool ValidFileDownload(DownloadFile ReturnFile)
         {
-            var ValidDownload = false;
-
             // A download is valid only when its source is not already queued, and either no ready
             // file points at the same output path or that file no longer exists on disk.
-            ValidDownload = !_updater.FileQueue.Any(x => x.Source == ReturnFile.Source) &&
+            var ValidDownload = !_updater.FileQueue.Any(x => x.Source == ReturnFile.Source) &&
             (!_updater.ReadyFiles.Any(y => y.FileName == ReturnFile.OutPath) ||
             !File.Exists(ReturnFile.OutPath));
 

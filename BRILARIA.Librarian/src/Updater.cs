@@ -738,7 +738,7 @@ namespace BRILARIA.Librarian
                                 if (TotalSize > 0)
                                 {
                                     // e.g. 2,097,152 of 8,388,608 bytes gives 25.0%.
-                                    float percentage = ((float)CurrentPostion * 100) / (float)TotalSize;
+                                    float percentage = ((float)CurrentPostion * 100) / TotalSize;
                                     UserConfig.Serial.LibrarianStatus += " of " + (((float)TotalSize / 1048576).ToString("0.0", CultureInfo.InstalledUICulture)) + "MB";
                                     UserConfig.Serial.LibrarianStatus += " " + percentage.ToString("0.0", CultureInfo.CurrentUICulture) + "%";
                                 }
@@ -759,7 +759,7 @@ namespace BRILARIA.Librarian
         {
             // With an unknown length (-1 or 0) this percentage is meaningless, but it is only
             // shown when TotalSize > 0.
-            float percentage = ((float)CurrentPostion * 100) / (float)TotalSize;
+            float percentage = ((float)CurrentPostion * 100) / TotalSize;
             string progress = "";
 
             progress += (CurrentPostion < 1048576) ? (((float)CurrentPostion / 1024).ToString("0.0", CultureInfo.InstalledUICulture) + "KB") :
