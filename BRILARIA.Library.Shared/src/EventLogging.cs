@@ -162,11 +162,11 @@ public static class EventLogging
             strRead2.Dispose();
 
             // Destination is rewritten with Original's text placed before its existing content.
-            var strWRead = new StreamWriter(Destination);
-            strWRead.Write(Content2);
-            strWRead.Flush();
-            strWRead.Close();
-            strWRead.Dispose();
+            var strWrite = new StreamWriter(Destination);
+            strWrite.Write(Content2);
+            strWrite.Flush();
+            strWrite.Close();
+            strWrite.Dispose();
         } catch (Exception ex) {
             WriteLog(ex);
         }
