@@ -181,29 +181,14 @@ namespace LibrarianService
 
             while (Host.State != CommunicationState.Opened && Host.State != CommunicationState.Opening)
             {
-                if (Host.State == CommunicationState.Faulted)
+                try
                 {
-                    try
-                    {
-                        SetHost();
-                    }
-                    catch (Exception e)
-                    {
-                        EventLogging.WriteLog("Failed to open listener.");
-                        EventLogging.WriteLog(e);
-                    }
+                    SetHost();
                 }
-                else
+                catch (Exception e)
                 {
-                    try
-                    {
-                        SetHost();
-                    }
-                    catch (Exception e)
-                    {
-                        EventLogging.WriteLog("Failed to open listener.");
-                        EventLogging.WriteLog(e);
-                    }
+                    EventLogging.WriteLog("Failed to open listener.");
+                    EventLogging.WriteLog(e);
                 }
             }
         }
