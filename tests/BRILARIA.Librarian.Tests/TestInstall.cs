@@ -78,7 +78,19 @@ namespace BRILARIA.Librarian.Tests
             {
                 EventHandler handler = (s, e) => changed.Set();
                 InstalledTools.UpdateEvent += handler;
-                File.WriteAllText(Path.Combine(Paths.XBFPath, "tools.xml"), "<XBF110><Tools>" + tools + "</Tools></XBF110>");
+                // the watcher may still be reading the file after an earlier write
+                for (int tries = 0; ; tries++)
+                {
+                    try
+                    {
+                        File.WriteAllText(Path.Combine(Paths.XBFPath, "tools.xml"), "<XBF110><Tools>" + tools + "</Tools></XBF110>");
+                        break;
+                    }
+                    catch (IOException) when (tries < 50)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
                 changed.Wait(5000);
                 InstalledTools.UpdateEvent -= handler;
             }
